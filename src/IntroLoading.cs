@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ZenvirixCrossPromo;
+
+public class IntroLoading : MonoBehaviour
+{
+    /// <summary>
+    /// Needs a scene named Splash in the build settings.
+    /// </summary>
+    public void LoadSpashScreen()
+    {
+        Application.LoadLevel("Splash");
+    }
+}
