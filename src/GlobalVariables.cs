@@ -59,6 +59,9 @@ public class GlobalVariables : MonoBehaviour
 
 		if(PlayerPrefs.HasKey("LastCompletedChapter"))
 			lastCompletedChapter = PlayerPrefs.GetInt ("LastCompletedChapter");
+
+		if(PlayerPrefs.HasKey("CustomPlayerName"))
+			StoryManager.mainActorCustomName = PlayerPrefs.GetString ("CustomPlayerName");
 	}
 
 	public void DisableLog()
