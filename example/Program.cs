@@ -154,7 +154,8 @@ namespace Example
         /// <summary>Runs frames until the game waits for the player, at most a minute of game time.</summary>
         static void Settle()
         {
-            for (float t = 0; t < 60f && !WaitsForPlayer(); t += Host.FrameTime)
+            Observe();
+            for (float t = 0; t < 60f && !Scenes.WaitsForPlayer(); t += Host.FrameTime)
             {
                 Frame();
             }
@@ -169,22 +170,6 @@ namespace Example
                 Application.LoadLevel(GlobalVariables.sceneToLoad);
             }
             Observe();
-        }
-
-        static bool WaitsForPlayer()
-        {
-            StoryManager story = UnityEngine.Object.FindObjectOfType<StoryManager>();
-            if (story != null)
-            {
-                MenuManager menus = story.transform.parent.GetComponent<MenuManager>();
-                return (story.canTapToContinue && !Private<bool>(story, "waitForEmotion"))
-                    || Private<bool>(story, "mustClickToContinueActivity")
-                    || (!StoryManager.cannotClickAgainOnResponse && UnityEngine.Object.FindObjectsOfType<ChoiceButton>().Any(b => b.GetComponent<Button>().interactable))
-                    || (menus.currentPopUpMenu != null && menus.currentPopUpMenu.activeSelf)
-                    || SelfieHandler.Instance.selfieScreen.activeSelf;
-            }
-            MainScene mainScene = UnityEngine.Object.FindObjectOfType<MainScene>();
-            return mainScene == null ? Application.loadedLevelName != "Loading" : !mainScene.cantClickOnChapter;
         }
 
         /// <summary>Prints what changed on screen.</summary>
@@ -224,15 +209,15 @@ namespace Example
 
         static void PrintLine(StoryManager story)
         {
-            TextMeshProUGUI text = Private<TextMeshProUGUI>(story, "textForActiveCharacter");
-            TextMeshProUGUI speaker = Private<TextMeshProUGUI>(story, "nameForActiveCharacter");
+            TextMeshProUGUI text = Scenes.Private<TextMeshProUGUI>(story, "textForActiveCharacter");
+            TextMeshProUGUI speaker = Scenes.Private<TextMeshProUGUI>(story, "nameForActiveCharacter");
             StoryManager.Line line = story.currentStoryItemType == "Choices" ? story.currentChoicesItem.question : story.currentStoryLineItem.lines[story.currentStoryLineIndex - 1];
             string said = text.text.Length > 0 ? text.text : "...";
-            if (Private<bool>(story, "smsActive"))
+            if (Scenes.Private<bool>(story, "smsActive"))
             {
                 Console.WriteLine("[SMS] " + speaker.text + ": " + said);
             }
-            else if (Private<int>(story, "phoneCallActive") > 0)
+            else if (Scenes.Private<int>(story, "phoneCallActive") > 0)
             {
                 Console.WriteLine("[Call] " + speaker.text + ": " + said);
             }
@@ -329,11 +314,6 @@ namespace Example
                     Console.WriteLine(format, value);
                 }
             }
-        }
-
-        static T Private<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
     }
 }

@@ -3,6 +3,7 @@
 // The tests build their scenes here too.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using TMPro;
 using UnityEngine;
@@ -39,6 +40,26 @@ namespace Example
                     BuildCamera();
                     break;
             }
+        }
+
+        /// <summary>
+        /// Whether the game waits for the player: a finished line, a phone to open, answers, a popup,
+        /// the selfie camera, or the chapter list ready for a click.
+        /// </summary>
+        public static bool WaitsForPlayer()
+        {
+            StoryManager story = Object.FindObjectOfType<StoryManager>();
+            if (story != null)
+            {
+                MenuManager menus = story.transform.parent.GetComponent<MenuManager>();
+                return (story.canTapToContinue && !Private<bool>(story, "waitForEmotion"))
+                    || Private<bool>(story, "mustClickToContinueActivity")
+                    || (!StoryManager.cannotClickAgainOnResponse && Object.FindObjectsOfType<ChoiceButton>().Any(b => b.GetComponent<Button>().interactable))
+                    || (menus.currentPopUpMenu != null && menus.currentPopUpMenu.activeSelf)
+                    || SelfieHandler.Instance.selfieScreen.activeSelf;
+            }
+            MainScene mainScene = Object.FindObjectOfType<MainScene>();
+            return mainScene == null ? Application.loadedLevelName != "Loading" : !mainScene.cantClickOnChapter;
         }
 
         /// <summary>The objects the first scene creates and keeps across scene loads.</summary>
@@ -348,6 +369,12 @@ namespace Example
                 animator.AddEvent(clipEvent.state, clipEvent.method, clipEvent.delay);
             }
             return animator;
+        }
+
+        /// <summary>A private field of a game object, read the way the screen shows it.</summary>
+        public static T Private<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         static GameObject Root(string objectName)

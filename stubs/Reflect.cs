@@ -65,13 +65,10 @@ namespace UnityEngine
         // Invokes m; exceptions thrown by the script are logged, as Unity does, and null is returned.
         internal static object Invoke(Object target, MethodInfo m, object arg)
         {
-            object[] args = null;
-            if (m.GetParameters().Length == 1)
-            {
-                Convert(arg, m.GetParameters()[0].ParameterType, out var a);
-                args = new[] { a };
-            }
-            try { return m.Invoke(target, args); }
+            var ps = m.GetParameters();
+            object a = null;
+            if (ps.Length == 1) Convert(arg, ps[0].ParameterType, out a);
+            try { return m.Invoke(target, ps.Length == 1 ? new[] { a } : null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             return null;
         }
