@@ -60,7 +60,8 @@ namespace UnityEngine
     {
         public static readonly List<NativeCall> Calls = new List<NativeCall>();
         public static event Action<NativeCall> Called;
-        public static string StoreErrorCode = "3";
+        // The store error that BuyInApp answers: never a purchase.
+        public const string StoreErrorCode = "3";
 
         // Delivered at the start of the next frame to GameObject.Find(objectName).
         public static void UnitySendMessage(string objectName, string method, string message)

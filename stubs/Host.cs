@@ -65,9 +65,9 @@ namespace UnityEngine
         public static void Send(GameObject target, string method)
             => target.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
 
-        // A fresh engine, as after a restart. Settings (FrameTime, PlayerPrefs.FilePath, Resources.Root,
-        // AndroidNative.StoreErrorCode) and host-side event subscribers are kept; the game's
-        // SceneManager.sceneLoaded subscribers are dropped with the objects.
+        // A fresh engine, as after a restart. Settings (FrameTime, PlayerPrefs.FilePath, Resources.Root)
+        // and host-side event subscribers are kept; the game's SceneManager.sceneLoaded subscribers are
+        // dropped with the objects.
         public static void Reset()
         {
             Engine.Reset();
