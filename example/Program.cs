@@ -178,6 +178,10 @@ namespace Example
             StoryManager story = UnityEngine.Object.FindObjectOfType<StoryManager>();
             if (story == null)
             {
+                if (UnityEngine.Object.FindObjectOfType<MainScene>() != null)
+                {
+                    Show("unlocked", GlobalVariables.lastUnlockedChapter.ToString(), "[Chapters] chapter {0} is open");
+                }
                 return;
             }
             if (story.canTapToContinue && !lineDone)

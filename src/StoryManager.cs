@@ -313,6 +313,7 @@ public class StoryManager : MonoBehaviour
             // Cleared conditions are removed only from the global list. The per-chapter list
             // loaded above still holds them.
             string[] tempCloaredConditions = PlayerPrefs.GetString("ClearedConditions").Split('#');
+            listOfClearedConditions = tempCloaredConditions.ToList();
 
             for (int i = 0; i < tempCloaredConditions.Length; i++)
             {
