@@ -520,12 +520,6 @@ public class StoryManager : MonoBehaviour
             string[] responseArray = PlayerPrefs.GetString("ResponseArray").Split('#');
             string[] nestedArray = PlayerPrefs.GetString("NestedChoiceIndexArray").Split('#');
 
-            // If the saved index still points at the Choices item itself, the innermost branch is
-            // treated as starting from its first item.
-            if (currentStoryItemIndex == majorStoryIndex)
-            {
-                currentStoryItemIndex = 0;
-            }
             for (int i = 0; i < responseArray.Length; i++)
             {
                 Debug.Log("RESPONSES LENGHT: " + responseArray.Length + ", node list lenght: " + currentStoryItemNodeList.Count);
@@ -1212,6 +1206,7 @@ public class StoryManager : MonoBehaviour
                 Debug.Log("SKLANJAM TEXT POLJE!!!!!");
                 textForActiveCharacter.transform.parent.parent.GetComponent<Animator>().Play("HideText", 0, 0);
                 textForActiveCharacter.transform.parent.parent.GetComponent<Animator>().Play("ShowOnlyTapButton", 0, 0);
+                animateMessageOverride = true;
             }
         }
 

@@ -152,9 +152,9 @@ public abstract class GameTest : IDisposable
     /// <summary>The name shown over the line on screen.</summary>
     protected static string Speaker => Scenes.Private<TextMeshProUGUI>(Story, "nameForActiveCharacter").text;
 
-    /// <summary>The answers on screen, in the order of the chapter's script.</summary>
+    /// <summary>The answers on screen (not the old ones taken off it), in the order of the chapter's script.</summary>
     protected static List<ChoiceButton> Answers =>
-        Story.currentChoicesItem.answers.Select(a => UnityEngine.Object.FindObjectsOfType<ChoiceButton>().First(b => b.responseID == a.idResponse)).ToList();
+        Story.currentChoicesItem.answers.Select(a => UnityEngine.Object.FindObjectsOfType<ChoiceButton>().First(b => b.responseID == a.idResponse && b.transform.parent != null)).ToList();
 
     /// <summary>Clicks the answer with that number, 1 for the first in the script, as the player does.</summary>
     protected static void Answer(int number)
