@@ -36,6 +36,8 @@ namespace Example
                 case "MainScene":
                     BuildMainScene();
                     break;
+                case "_Intro":
+                case "_Splash":
                 case "Loading":
                     BuildCamera();
                     break;
