@@ -7,15 +7,9 @@ public class IntroTests : GameTest
 {
     Image bar, blackBg;
 
-    // The intro's own objects; the splash gets the camera its scene holds.
+    // The intro's own objects.
     void StartIntro()
     {
-        var build = Host.BuildScene;
-        Host.BuildScene = name =>
-        {
-            build(name);
-            if (name == "_Splash") new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        };
         StartGame();
         GameObject intro = new GameObject("StartInterstitialIntro");
         intro.SetActive(false);
