@@ -1983,7 +1983,7 @@ public class StoryManager : MonoBehaviour
                         }
                         break;
                     case "GlassesOff":
-                        if (activeCharacter.GetComponent<StoryCharacter>().name.Equals("Me"))
+                        if (activeCharacter != null && activeCharacter.GetComponent<StoryCharacter>().name.Equals("Me"))
                         {
                             Debug.Log("±!±±!±!±!!±±!± NE RAZUMEM 1");
                             activeCharacter.GetComponent<StoryCharacter>().ToggleGlasses(false);
@@ -1995,7 +1995,7 @@ public class StoryManager : MonoBehaviour
                         }
                         break;
                     case "GlassesOn":
-                        if (activeCharacter.GetComponent<StoryCharacter>().name.Equals("Me"))
+                        if (activeCharacter != null && activeCharacter.GetComponent<StoryCharacter>().name.Equals("Me"))
                         {
                             activeCharacter.GetComponent<StoryCharacter>().ToggleGlasses(true);
                         }

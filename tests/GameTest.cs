@@ -43,10 +43,9 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    /// <summary>The app starts again: a fresh engine, the saved progress read back from its file.</summary>
+    /// <summary>The app starts again: a fresh engine, the progress it saved read back from its file.</summary>
     protected void Restart()
     {
-        PlayerPrefs.Save();
         NewStart(Resources.Root);
     }
 

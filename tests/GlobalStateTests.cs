@@ -16,6 +16,7 @@ public class GlobalStateTests : GameTest
         PlayerPrefs.SetInt("LastUnlockedChapter", 4);
         PlayerPrefs.SetInt("LastCompletedChapter", 3);
         PlayerPrefs.SetString("CustomPlayerName", "Lily");
+        PlayerPrefs.Save();
         Restart();
         StartGame();
         Assert.True(GlobalVariables.removeAdsBought);

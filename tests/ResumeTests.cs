@@ -127,4 +127,29 @@ public class ResumeTests : GameTest
         Answer(1);
         Assert.Equal("Mom had one like it.", Said);
     }
+
+    [Fact]
+    public void AChapterResumedOnAGlassesLineGoesOnWithNoOneOnScreenYet()
+    {
+        UseChapter(@"
+            <storyItem type='StoryLine'>
+              <line actor='Anna' emotion='happy'>Hi.</line>
+              <line actor='Me' emotion='neutral' action='GlassesOff'>No glasses tonight.</line>
+              <line actor='Me' emotion='neutral' action='GlassesOn'>Better.</line>
+            </storyItem>");
+        Play();
+        Tap();
+        Restart();
+        Play();
+        Assert.Equal("No glasses tonight.", Said);
+        Assert.True(PlayerPrefs.HasKey("GlassesOff_Me"));
+        Restart();
+        Play();
+        Tap();
+        Restart();
+        Play();
+        Assert.Equal("Better.", Said);
+        Assert.False(PlayerPrefs.HasKey("GlassesOff_Me"));
+        Assert.Empty(errors);
+    }
 }

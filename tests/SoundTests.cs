@@ -33,6 +33,7 @@ public class SoundTests : GameTest
 
         PlayerPrefs.SetInt("SoundOn", 1);
         PlayerPrefs.SetInt("MusicOn", 0);
+        PlayerPrefs.Save();
         Restart();
         StartGame();
         Sounds.Play_ButtonClick();
