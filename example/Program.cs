@@ -257,10 +257,17 @@ namespace Example
                     }
                     break;
                 case "Open":
-                    Console.WriteLine(animator.name == "PopUpEnterCharacterName" ? "[Popup] What's your name? Type  name <your name>" : "[Popup] " + animator.name);
-                    if (animator.name == "ReturnToHomePopup")
+                    if (animator.name == "PopUpEnterCharacterName")
                     {
-                        Console.WriteLine("  " + LanguageManager.areYouSureReturnToChapterSelection + " (yes / no)");
+                        Console.WriteLine("[Popup] What's your name? Type  name <your name>");
+                    }
+                    else if (animator.name == "ReturnToHomePopup")
+                    {
+                        Console.WriteLine("[Popup] " + LanguageManager.exitChapter + ": " + LanguageManager.areYouSureReturnToChapterSelection + " (yes / no)");
+                    }
+                    else
+                    {
+                        Console.WriteLine("[Popup] " + animator.name);
                     }
                     break;
                 case "Close":

@@ -46,13 +46,17 @@ namespace Example
 
         /// <summary>
         /// Whether the game waits for the player: a finished line, a phone to open, answers, a popup,
-        /// the selfie camera, or the chapter list ready for a click.
+        /// the selfie camera, or the chapter list ready for a click; not while the chapter is being left.
         /// </summary>
         public static bool WaitsForPlayer()
         {
             StoryManager story = Object.FindObjectOfType<StoryManager>();
             if (story != null)
             {
+                if (GlobalVariables.sceneToLoad.Length > 0)
+                {
+                    return false;
+                }
                 MenuManager menus = story.transform.parent.GetComponent<MenuManager>();
                 return (story.canTapToContinue && !Private<bool>(story, "waitForEmotion"))
                     || Private<bool>(story, "mustClickToContinueActivity")
