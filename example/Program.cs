@@ -119,6 +119,8 @@ namespace Example
                 case "native":
                     string[] parts = (words.Length > 1 ? words[1] : string.Empty).Split(' ', 3);
                     if (parts.Length < 2) { Console.WriteLine("native <object> <method> [message]"); return; }
+                    // Only the store reports a purchase, and the store here never sells.
+                    if (parts[1] == "InAppBought" || parts[1] == "PriceForAllInApps") { Console.WriteLine("Only the store reports purchases."); return; }
                     AndroidNative.UnitySendMessage(parts[0], parts[1], parts.Length > 2 ? parts[2] : string.Empty);
                     Host.Frame();
                     break;
