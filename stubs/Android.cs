@@ -35,8 +35,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default(T);
 
         public void Dispose() { }
     }

@@ -101,15 +101,7 @@ namespace UnityEngine
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
         public void SetLayerWeight(int layerIndex, float weight) => weights[layerIndex] = weight;
-
-        public float GetLayerWeight(int layerIndex)
-            => weights.TryGetValue(layerIndex, out var w) ? w : (layerIndex == 0 ? 1f : 0f);
 
         internal static void DropEvents(Func<Animator, bool> match) => pending.RemoveAll(p => match(p.animator));
 

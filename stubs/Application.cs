@@ -21,7 +21,6 @@ namespace UnityEngine
         public static int loadedLevel { get; private set; } = -1;
         public static string loadedLevelName { get; private set; } = "";
         public static readonly List<string> OpenedURLs = new List<string>();
-        public static bool isEditor => false;
 
         static string dataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
 
@@ -74,9 +73,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Host.FrameTime;
-        public static float unscaledDeltaTime => Host.FrameTime;
         public static float time => (float)Engine.time;
-        public static int frameCount => Engine.frame;
     }
 
     public static class Screen
@@ -121,8 +118,5 @@ namespace UnityEngine.SceneManagement
 
         internal static void ResetEvents() => sceneLoaded = null;
 
-        public static Scene GetActiveScene() => new Scene(Application.loadedLevelName, Application.loadedLevel);
-        public static void LoadScene(string sceneName) => Application.LoadLevel(sceneName);
-        public static void LoadScene(int sceneBuildIndex) => Application.LoadLevel(sceneBuildIndex);
     }
 }

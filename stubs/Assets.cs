@@ -32,11 +32,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
+        public Texture2D texture { get; internal set; }
     }
 
     public class AudioClip : Object { }
@@ -50,12 +46,10 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying => playing;
 
         public void Play() => playing = true;
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
     }
 
     public class Camera : Behaviour

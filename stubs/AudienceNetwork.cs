@@ -53,7 +53,7 @@ namespace AudienceNetwork
             yield return www;
             if (www.error != null) yield break;
             var texture = www.texture;
-            set(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
+            set(new Sprite { texture = texture, name = texture.name });
         }
     }
 

@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public string tag { get => go.tag; set => go.tag = value; }
 
-        public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -84,17 +83,10 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Coroutines.StopWhere(c => Mine(c) && c.root == routine);
         public void StopCoroutine(string methodName) => Coroutines.StopWhere(c => Mine(c) && c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => Coroutines.StopWhere(c => Mine(c) && c == routine);
-        public void StopAllCoroutines() => Coroutines.StopWhere(Mine);
 
         // Invokes fire even while the object is inactive, but not after it is destroyed.
         public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-            => Invokes.Add(this, methodName, time, repeatRate);
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-        public bool IsInvoking() => Invokes.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

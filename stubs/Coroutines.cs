@@ -229,9 +229,6 @@ namespace UnityEngine
                 if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) Remove(e);
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-            => all.Any(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-
         internal static void Reset()
         {
             foreach (var e in all) e.removed = true;

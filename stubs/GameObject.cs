@@ -26,11 +26,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         public Transform transform => tr;
         public GameObject gameObject => this;
         public bool activeSelf => active;
@@ -39,7 +34,6 @@ namespace UnityEngine
             => !destroyed && active && (tr.parentT is null || tr.parentT.go.activeInHierarchy);
 
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {

@@ -39,7 +39,6 @@ namespace UnityEngine
         // Takes effect at the end of the frame (or t seconds of game time later).
         public static void Destroy(Object obj, float t = 0f) => Engine.ScheduleDestroy(obj, t);
 
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         // Marks the root of the object's hierarchy as kept across Application.LoadLevel.
         public static void DontDestroyOnLoad(Object target)

@@ -75,9 +75,7 @@ namespace UnityEngine
             texture.LoadImage(File.ReadAllBytes(file));
             if (type.IsAssignableFrom(typeof(Sprite)))
             {
-                var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                sprite.name = name;
-                return sprite;
+                return new Sprite { texture = texture, name = name };
             }
             return type.IsAssignableFrom(typeof(Texture2D)) ? texture : null;
         }

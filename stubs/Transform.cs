@@ -65,7 +65,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public Vector3 localPosition { get; set; }
 
@@ -85,7 +84,6 @@ namespace UnityEngine
     {
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
-        public Vector2 sizeDelta { get; set; }
 
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
