@@ -85,7 +85,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Coroutines.StopWhere(c => Mine(c) && c == routine);
 
         // Invokes fire even while the object is inactive, but not after it is destroyed.
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
+        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
     }

@@ -190,18 +190,18 @@ namespace UnityEngine
 
     internal static class Invokes
     {
-        sealed class Entry { public MonoBehaviour owner; public string method; public double due, repeat; public bool removed; }
+        sealed class Entry { public MonoBehaviour owner; public string method; public double due; public bool removed; }
 
         static readonly List<Entry> all = new List<Entry>();
 
-        internal static void Add(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void Add(MonoBehaviour owner, string method, float delay)
         {
             if (Reflect.Pick(Reflect.Methods(owner.GetType(), method), null, false) == null)
             {
                 Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
                 return;
             }
-            all.Add(new Entry { owner = owner, method = method, due = Engine.time + delay, repeat = repeat });
+            all.Add(new Entry { owner = owner, method = method, due = Engine.time + delay });
         }
 
         internal static void RunDue()
@@ -211,8 +211,7 @@ namespace UnityEngine
                 if (e.removed) continue;
                 if (e.owner.destroyed) { Remove(e); continue; }
                 if (Engine.time + Engine.Eps < e.due) continue;
-                if (e.repeat < 0) Remove(e);
-                else e.due += Math.Max(e.repeat, 1e-4);
+                Remove(e);
                 Reflect.Call(e.owner, e.method);
             }
         }
