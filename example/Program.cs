@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,7 +17,8 @@ namespace Example
 {
     public static class Program
     {
-        const string Help = "Commands: Enter or tap | 1, 2, ... an answer | name <your name> | selfie | home, then yes or no | native <object> <method> [message] | pause | resume | wait <seconds> | quit";
+        const string Help = "Commands: Enter or tap | 1, 2, ... an answer | name <your name> | selfie | home, then yes or no | delete (the progress)"
+            + " | in the chapter list: chapter <number>, video, remove-ads | native <object> <method> [message] | pause | resume | wait <seconds> | quit";
 
         static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
         static bool lineDone;
@@ -42,6 +45,12 @@ namespace Example
 
             // The player log (stderr) stays quiet, as GlobalVariables.DisableLog leaves a release build.
             Debug.logger.logEnabled = log;
+            // No request leaves this machine: the game's web addresses go to a local port where nothing
+            // answers, as on a phone with no network.
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            HttpClient.DefaultProxy = new WebProxy("http://localhost:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+            closed.Stop();
             Scenes.Setup(Path.Combine(AppContext.BaseDirectory, "Resources"));
             AndroidNative.Called += call => Console.WriteLine("[Native] " + call);
             SceneManager.sceneLoaded += (scene, mode) =>
@@ -58,9 +67,10 @@ namespace Example
             {
                 TimerTickChapters.Instance.totalTimesInSeconds[GlobalVariables.lastUnlockedChapter + 1] = wait;
             }
-            GlobalVariables.currentChapterSelected = chapter;
             Console.WriteLine(Help);
-            Application.LoadLevel("Gameplay");
+            Application.LoadLevel(0);
+            Settle();
+            Run("chapter " + chapter);
             Settle();
 
             string command;
@@ -102,6 +112,29 @@ namespace Example
                 case "selfie":
                     if (story == null || !SelfieHandler.Instance.selfieScreen.activeSelf) { Console.WriteLine("There is no camera up."); return; }
                     SelfieHandler.Instance.TakeSelfie();
+                    break;
+                case "chapter":
+                    if (story != null || MainScene.Instance == null) { Console.WriteLine("Chapters open from the chapter list."); return; }
+                    if (!int.TryParse(words.Length > 1 ? words[1] : string.Empty, out answer) || answer < 1) { Console.WriteLine("chapter <number>"); return; }
+                    if (answer > GlobalVariables.lastUnlockedChapter) { Console.WriteLine("Chapter " + answer + " is locked."); return; }
+                    GlobalVariables.currentChapterSelected = answer;
+                    Application.LoadLevel("Gameplay");
+                    break;
+                case "video":
+                case "remove-ads":
+                    if (story != null || MainScene.Instance == null) { Console.WriteLine("That button is in the chapter list."); return; }
+                    if (words[0] == "video")
+                    {
+                        ZenvirixCMS.Instance.IsVideoRewardAvailable(ZenvirixCMS.WATCH_VIDEO_CHAPTER_UNLOCK_ID);
+                    }
+                    else
+                    {
+                        ZenvirixAndroidInApps.Instance.BuyInApp("remove_ads");
+                    }
+                    break;
+                case "delete":
+                    if (story == null) { Console.WriteLine("The delete-progress button is in a chapter."); return; }
+                    story.DeleteAll();
                     break;
                 case "home":
                     if (menus == null) { Console.WriteLine("You are home already."); return; }
@@ -153,11 +186,14 @@ namespace Example
             }
         }
 
-        /// <summary>Runs frames until the game waits for the player, at most a minute of game time.</summary>
+        /// <summary>
+        /// Runs a frame, so that the native side's answers arrive, then frames until the game waits for
+        /// the player, at most a minute of game time.
+        /// </summary>
         static void Settle()
         {
             Observe();
-            for (float t = 0; t < 60f && !Scenes.WaitsForPlayer(); t += Host.FrameTime)
+            for (float t = 0; t < 60f && (t == 0 || !Scenes.WaitsForPlayer()); t += Host.FrameTime)
             {
                 Frame();
             }
@@ -166,11 +202,6 @@ namespace Example
         static void Frame()
         {
             Host.Frame();
-            // The Loading scene's part: it goes on to the scene that was asked for.
-            if (Application.loadedLevelName == "Loading")
-            {
-                Application.LoadLevel(GlobalVariables.sceneToLoad);
-            }
             Observe();
         }
 
@@ -266,6 +297,14 @@ namespace Example
                     else if (animator.name == "ReturnToHomePopup")
                     {
                         Console.WriteLine("[Popup] " + LanguageManager.exitChapter + ": " + LanguageManager.areYouSureReturnToChapterSelection + " (yes / no)");
+                    }
+                    else if (animator.name == "PopUpVideoNotAvailable")
+                    {
+                        Console.WriteLine("[Popup] No video is available right now.");
+                    }
+                    else if (animator.name == "PopUpNoInApp")
+                    {
+                        Console.WriteLine("[Popup] The store isn't available.");
                     }
                     else
                     {

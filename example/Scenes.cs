@@ -37,16 +37,47 @@ namespace Example
                     BuildMainScene();
                     break;
                 case "_Intro":
+                    BuildIntro();
+                    break;
                 case "_Splash":
+                    BuildSplash();
+                    break;
                 case "Loading":
                     BuildCamera();
+                    new GameObject("Loading").AddComponent<LoadingScene>();
                     break;
             }
         }
 
+        /// <summary>The first scene: the intro's bar, and the black background behind a start ad.</summary>
+        static void BuildIntro()
+        {
+            BuildCamera();
+            GameObject canvas = Root("Canvas");
+            canvas.SetActive(false);
+            StartInterstitialIntro intro = canvas.AddComponent<StartInterstitialIntro>();
+            intro.progressBar = Child(canvas, "ProgressBar").AddComponent<Image>();
+            intro.progressBar.fillAmount = 0;
+            intro.blackBg = Child(canvas, "BlackBg").AddComponent<Image>();
+            intro.blackBg.enabled = false;
+            canvas.SetActive(true);
+        }
+
+        /// <summary>The splash with its bar, and the CrossPromotion object that the scene keeps.</summary>
+        static void BuildSplash()
+        {
+            BuildCamera();
+            Root("CrossPromotion").AddComponent<CrossPromotion>();
+            GameObject canvas = Root("Canvas");
+            canvas.SetActive(false);
+            canvas.AddComponent<SplashScene>().progressBar = Child(canvas, "ProgressBar").AddComponent<Image>();
+            canvas.SetActive(true);
+        }
+
         /// <summary>
         /// Whether the game waits for the player: a finished line, a phone to open, answers, a popup,
-        /// the selfie camera, or the chapter list ready for a click; not while the chapter is being left.
+        /// the selfie camera, or the chapter list ready for a click; not while the chapter is being left,
+        /// nor in the intro, the splash or the Loading scene.
         /// </summary>
         public static bool WaitsForPlayer()
         {
@@ -65,7 +96,7 @@ namespace Example
                     || SelfieHandler.Instance.selfieScreen.activeSelf;
             }
             MainScene mainScene = Object.FindObjectOfType<MainScene>();
-            return mainScene == null ? Application.loadedLevelName != "Loading" : !mainScene.cantClickOnChapter;
+            return mainScene != null && !mainScene.cantClickOnChapter;
         }
 
         /// <summary>The objects the first scene creates and keeps across scene loads.</summary>

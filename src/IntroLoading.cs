@@ -5,10 +5,10 @@ using ZenvirixCrossPromo;
 public class IntroLoading : MonoBehaviour
 {
     /// <summary>
-    /// Needs a scene named Splash in the build settings.
+    /// Needs a scene named _Splash in the build settings.
     /// </summary>
     public void LoadSpashScreen()
     {
-        Application.LoadLevel("Splash");
+        Application.LoadLevel("_Splash");
     }
 }

@@ -25,13 +25,14 @@ public class CrossPromotionTests : GameTest
         }
     }
 
-    void Splash()
+    /// <summary>The splash scene, until it goes on to the chapter list; the bar as it was left.</summary>
+    static Image Splash()
     {
-        StartGame();
-        new GameObject("CrossPromo").AddComponent<CrossPromotion>();
-        new GameObject("Splash").AddComponent<SplashScene>();
-        Assert.True(Host.RunUntil(() => CrossPromotion.offerwallInitialized && CrossPromotion.interstitialInitialized, 10f));
-        Application.LoadLevel("MainScene");
+        Application.LoadLevel("_Splash");
+        Image bar = Object.FindObjectOfType<SplashScene>().progressBar;
+        Assert.True(Host.RunUntil(() => Application.loadedLevelName == "MainScene", 10f));
+        Assert.True(CrossPromotion.offerwallInitialized && CrossPromotion.interstitialInitialized);
+        return bar;
     }
 
     static GameObject Canvas => GameObject.Find("Canvas");
@@ -52,7 +53,8 @@ public class CrossPromotionTests : GameTest
     public void TheSplashFetchesOtherGamesIntoTheOfferWallWhoseLinksOpen()
     {
         ServeGames();
-        Splash();
+        StartGame();
+        Assert.InRange(Splash().fillAmount, 0.66f, 0.67f);
         GameObject wall = Scenes.Child(Canvas, "PopUps/PopUpCrossPromotionOfferWall/AnimationHolder/Body/ContentHolder/ContentBg/ScrollView");
         GameObject[] games = { Scenes.Child(wall, "Game1"), Scenes.Child(wall, "Game2") };
         foreach (GameObject game in games)
@@ -74,6 +76,7 @@ public class CrossPromotionTests : GameTest
     public void TheInterstitialShowsTheStartThenTheExitGameAndTheIconRotatesThroughTheGames()
     {
         ServeGames();
+        StartGame();
         Splash();
         GameObject picture = Scenes.Child(Canvas, "PopUps/PopUpInterstitial/AnimationHolder/Body/ContentHolder/InterstitialPicture");
         RawImage shown = picture.AddComponent<RawImage>();
@@ -93,19 +96,21 @@ public class CrossPromotionTests : GameTest
     [Fact]
     public void WithAnErrorOrNoAnswerThereIsNoDataAndTheIconRotatesThroughItsOwn()
     {
-        Splash();
+        StartGame();
+        Assert.Equal(0f, Splash().fillAmount);
         Assert.Contains(proxy.Requests, r => r.EndsWith("offerwall.xml"));
         Assert.False(CrossPromotion.hasData || CrossPromotion.hasDataInterstitial);
         Assert.Equal(new[] { 1, 2, 1 }, Widths(RotatingIcon(new Texture2D(1, 1), new Texture2D(2, 2)), 3.05f));
 
         proxy.Hang = true;
         CrossPromotion.offerwallInitialized = CrossPromotion.interstitialInitialized = false;
-        new GameObject("Splash").AddComponent<SplashScene>();
+        Application.LoadLevel("_Splash");
         Host.RunSeconds(4.9f);
+        Assert.Equal("_Splash", Application.loadedLevelName);
         Assert.False(CrossPromotion.offerwallInitialized);
         Host.RunSeconds(0.2f);
         Assert.False(CrossPromotion.internetOn);
-        Assert.True(CrossPromotion.offerwallInitialized && CrossPromotion.interstitialInitialized);
+        Assert.Equal("MainScene", Application.loadedLevelName);
         Assert.Empty(errors);
     }
 

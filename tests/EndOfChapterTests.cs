@@ -13,14 +13,13 @@ public class EndOfChapterTests : GameTest
 
     static string Bundle3 => Path.Combine(Application.persistentDataPath, "chapter03");
 
-    /// <summary>Frames until the chapter list waits for the player, the Loading scene going on as in the example.</summary>
+    /// <summary>Frames until the chapter list waits for the player; the scenes on the way.</summary>
     static List<string> RunToMainScene()
     {
         List<string> scenes = new List<string> { Application.loadedLevelName };
         Assert.True(Host.RunUntil(() =>
         {
             if (scenes.Last() != Application.loadedLevelName) scenes.Add(Application.loadedLevelName);
-            if (Application.loadedLevelName == "Loading") Application.LoadLevel(GlobalVariables.sceneToLoad);
             return Application.loadedLevelName == "MainScene" && Scenes.WaitsForPlayer();
         }, 30f));
         return scenes;
@@ -50,6 +49,7 @@ public class EndOfChapterTests : GameTest
         Assert.Equal((1, 2, true), (PlayerPrefs.GetInt("LastCompletedChapter"), PlayerPrefs.GetInt("LastUnlockedChapter"), MainScene.animateChapterUnlock));
         Assert.False(PlayerPrefs.HasKey("CurrentStoryItemIndex") || PlayerPrefs.HasKey("CurrentStoryLineIndex"));
         Assert.Equal(ThroughLoading, RunToMainScene());
+        Assert.Equal(new[] { ZenvirixCMS.INTERSTITIAL_HOME_ID.ToString() }, NativeCalls("ShowInterstitial"));
         Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey("DownloadedChapter3"), 10f));
         Assert.Equal("bundle 3", File.ReadAllText(Bundle3));
         Assert.Empty(errors);
@@ -109,7 +109,8 @@ public class EndOfChapterTests : GameTest
         Assert.Empty(errors);
 
         Story.DeleteAll();
-        Assert.Equal(0, Application.loadedLevel);
         Assert.False(new[] { "CurrentStoryItemIndex", "CurrentStoryLineIndex", "Outfit_Me", "Hair_Anna" }.Any(PlayerPrefs.HasKey));
+        Assert.Equal(new[] { "_Intro", "_Splash", "MainScene" }, RunToMainScene());
+        Assert.Empty(errors);
     }
 }

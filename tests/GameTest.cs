@@ -25,6 +25,8 @@ public abstract class GameTest : IDisposable
         Application.logMessageReceived += OnLog;
         PlayerPrefs.FilePath = Path.Combine(folder, "player.prefs");
         Application.persistentDataPath = folder;
+        // The splash fetches the cross-promotion data: no test's request leaves this machine.
+        LoopbackProxy.Fresh();
         NewStart(Path.Combine(AppContext.BaseDirectory, "Resources"));
     }
 

@@ -7,18 +7,13 @@ public class IntroTests : GameTest
 {
     Image bar, blackBg;
 
-    // The intro's own objects.
+    // The game's first scene.
     void StartIntro()
     {
         StartGame();
-        GameObject intro = new GameObject("StartInterstitialIntro");
-        intro.SetActive(false);
-        StartInterstitialIntro script = intro.AddComponent<StartInterstitialIntro>();
-        bar = script.progressBar = Scenes.Child(intro, "ProgressBar").AddComponent<Image>();
-        blackBg = script.blackBg = Scenes.Child(intro, "BlackBg").AddComponent<Image>();
-        bar.fillAmount = 0;
-        blackBg.enabled = false;
-        intro.SetActive(true);
+        Application.LoadLevel(0);
+        StartInterstitialIntro intro = Object.FindObjectOfType<StartInterstitialIntro>();
+        (bar, blackBg) = (intro.progressBar, intro.blackBg);
     }
 
     static void Native(string method) => AndroidNative.UnitySendMessage("ZenvirixCMS", method, "");
@@ -30,7 +25,7 @@ public class IntroTests : GameTest
         Host.RunSeconds(4.2f);
         Assert.InRange(bar.fillAmount, 0.49f, 0.51f);
         Host.RunSeconds(3.9f);
-        Assert.Equal("", Application.loadedLevelName);
+        Assert.Equal("_Intro", Application.loadedLevelName);
         Host.RunSeconds(0.2f);
         Assert.Equal(("_Splash", 1f), (Application.loadedLevelName, bar.fillAmount));
         Assert.True(FakeLoading.showFakeLoading);
@@ -46,7 +41,7 @@ public class IntroTests : GameTest
         Host.RunSeconds(1f);
         Native("HandleOnAdLoaded");
         Assert.True(Host.RunUntil(() => NativeCalls("ShowStartInterstitial").Count > 0, 1.5f));
-        Assert.Equal(("", 1f, true), (Application.loadedLevelName, bar.fillAmount, blackBg.enabled));
+        Assert.Equal(("_Intro", 1f, true), (Application.loadedLevelName, bar.fillAmount, blackBg.enabled));
         Assert.Equal("2", NativeCalls("ShowStartInterstitial")[0]);
         Assert.True(ZenvirixCMS.startInterstitialShown);
         Host.RunFrames(1);
