@@ -110,8 +110,12 @@ public class FacebookNativeAd : MonoBehaviour
         }
 
         // The callbacks below capture this local. Each one keeps referring to the ad it was
-        // created with, even after a later reload replaces the field.
+        // created with, even after a later reload replaces the field and disposes that ad.
         NativeAd nativeAd = new NativeAd(GlobalVariables.nativeAdPlacementPopup);
+        if (this.nativeAd)
+        {
+            this.nativeAd.Dispose();
+        }
         this.nativeAd = nativeAd;
 
         this.nativeAd.RegisterGameObjectForImpression(gameObject, new[] { callToActionButton });
@@ -160,6 +164,7 @@ public class FacebookNativeAd : MonoBehaviour
     {
         showAnyAd = false;
         CancelInvoke("LoadAd");
+        StopCoroutine("LoadadWithDelayCoroutine");
     }
 
     public void ShowNativeAd()
@@ -205,7 +210,7 @@ public class FacebookNativeAd : MonoBehaviour
     {
         if (!GlobalVariables.removeAdsBought)
         {
-            StartCoroutine(LoadadWithDelayCoroutine(delay));
+            StartCoroutine("LoadadWithDelayCoroutine", delay);
         }
     }
 

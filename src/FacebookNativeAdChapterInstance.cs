@@ -31,6 +31,14 @@ public class FacebookNativeAdChapterInstance : MonoBehaviour
         this.nativeAd = newNativeAd;
     }
 
+    void OnDestroy()
+    {
+        if (nativeAd)
+        {
+            nativeAd.Dispose();
+        }
+    }
+
     void OnGUI()
     {
         if (hasCoverImage && this.nativeAd != null && this.nativeAd.CoverImage != null)
@@ -76,6 +84,11 @@ public class FacebookNativeAdChapterInstance : MonoBehaviour
             this.transform.GetChild(0).Find("Button/InstallText").GetComponent<Text>().text = string.Empty;
 
             adChoices.ResetNativeAd();
+
+            if (nativeAd)
+            {
+                nativeAd.Dispose();
+            }
 
             nativeAd = new NativeAd(GlobalVariables.nativeAdPlacementChapter);
 
@@ -129,6 +142,7 @@ public class FacebookNativeAdChapterInstance : MonoBehaviour
 
     public void AdLoaded()
     {
+        adLoaded_canShow = true;
         this.transform.GetChild(1).gameObject.SetActive(false);
         this.transform.GetChild(0).gameObject.SetActive(true);
     }

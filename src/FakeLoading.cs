@@ -103,7 +103,7 @@ public class FakeLoading : MonoBehaviour
             }
             else
             {
-                Invoke("DisableFakeLoadingPopup", float.Parse(message));
+                Invoke("DisableFakeLoadingPopup", float.Parse(message, System.Globalization.CultureInfo.InvariantCulture));
             }
         }
     }

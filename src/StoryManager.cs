@@ -1127,7 +1127,7 @@ public class StoryManager : MonoBehaviour
                 }
                 else
                 {
-                    activeCharacter.Find("AnimationHolder/PhoneHolder/TextHolder/CharacterThumbAndNameHolder/Name").GetComponent<TextMeshProUGUI>().text = actorTranslations[GetIndexOfActorName(temporaryLineForVariousPurposes.actor)];
+                    activeCharacter.Find("AnimationHolder/PhoneHolder/TextHolder/CharacterThumbAndNameHolder/Name").GetComponent<TextMeshProUGUI>().text = GetIndexOfActorName(temporaryLineForVariousPurposes.actor) != -1 ? actorTranslations[GetIndexOfActorName(temporaryLineForVariousPurposes.actor)] : temporaryLineForVariousPurposes.actor;
                 }
                 // The shared Call object takes the caller's actor name, so later speaker-change
                 // checks compare against it.
@@ -1275,7 +1275,7 @@ public class StoryManager : MonoBehaviour
         }
         else
         {
-            nameForActiveCharacter.text = actorTranslations[GetIndexOfActorName(temporaryLineForVariousPurposes.actor)];
+            nameForActiveCharacter.text = GetIndexOfActorName(temporaryLineForVariousPurposes.actor) != -1 ? actorTranslations[GetIndexOfActorName(temporaryLineForVariousPurposes.actor)] : temporaryLineForVariousPurposes.actor;
         }
         activeCharacter.Find("AnimationHolder/PhoneHolder/TextHolder/CharacterThumbAndNameHolder/ThumbMask/CharacterThumb").GetComponent<Image>().sprite = FindThumbnail(temporaryLineForVariousPurposes.actor);
         StartCoroutine(TypeText(temporaryLineForVariousPurposes));
@@ -2572,22 +2572,22 @@ public class StoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Records completion. If the next chapter has a wait time, a timer starts; otherwise it
-    /// unlocks at once and the unlock animation is flagged. The saved cursor is cleared so the
-    /// chapter restarts from the beginning. The chapter two ahead is fetched in the background when
-    /// it is known and not yet downloaded.
+    /// Records completion. Only the last unlocked chapter unlocks the next: if the next chapter has a
+    /// wait time, a timer starts; otherwise it unlocks at once and the unlock animation is flagged.
+    /// The saved cursor is cleared so the chapter restarts from the beginning. The chapter two ahead
+    /// is fetched in the background when it is known and not yet downloaded.
     /// </summary>
     void EndChapter()
     {
         GlobalVariables.lastCompletedChapter = GlobalVariables.currentChapterSelected;
         PlayerPrefs.SetInt("LastCompletedChapter", GlobalVariables.lastCompletedChapter);
         Debug.Log("THE END...of chapter");
-        if (TimerTickChapters.Instance.totalTimesInSeconds.ContainsKey(GlobalVariables.lastUnlockedChapter + 1) && TimerTickChapters.Instance.totalTimesInSeconds[GlobalVariables.lastUnlockedChapter + 1] > 0)
+        if (GlobalVariables.currentChapterSelected == GlobalVariables.lastUnlockedChapter && TimerTickChapters.Instance.totalTimesInSeconds.ContainsKey(GlobalVariables.lastUnlockedChapter + 1) && TimerTickChapters.Instance.totalTimesInSeconds[GlobalVariables.lastUnlockedChapter + 1] > 0)
         {
             Debug.Log("DA LI OVDI: " + TimerTickChapters.Instance.totalTimesInSeconds[GlobalVariables.lastUnlockedChapter + 1] + " sekundi, " + (GlobalVariables.lastUnlockedChapter + 1) + " chapter");
             TimerTickChapters.Instance.AddTime(TimerTickChapters.Instance.totalTimesInSeconds[GlobalVariables.lastUnlockedChapter + 1], GlobalVariables.lastUnlockedChapter + 1);
         }
-        else
+        else if (GlobalVariables.currentChapterSelected == GlobalVariables.lastUnlockedChapter)
         {
             Debug.Log("ILI OVDI?");
             GlobalVariables.lastUnlockedChapter++;

@@ -217,12 +217,12 @@ public class TimerTick : MonoBehaviour {
 
             while (remainingTimesInSeconds[index] > 0)
             {
-                timerString = hours.ToString() + ":" + minutes.ToString() + ":" + seconds.ToString();
-                time = DateTime.Parse(timerString);
+                timerString = hours > 0 ? hours + ":" : string.Empty;
+                time = new DateTime().Add(new TimeSpan(hours, minutes, seconds));
 
                 if (timerTexts[index] != null)
                 {
-                    timerTexts[index].text = time.ToString(format);
+                    timerTexts[index].text = timerString + time.ToString(format);
                 }
 
                 if (fillAmountPresent)
@@ -298,10 +298,10 @@ public class TimerTick : MonoBehaviour {
                 hours--;
             }
             
-            timerString = hours.ToString() + ":" + minutes.ToString() + ":" + seconds.ToString();
-            time = DateTime.Parse(timerString);
+            timerString = hours > 0 ? hours + ":" : string.Empty;
+            time = new DateTime().Add(new TimeSpan(hours, minutes, seconds));
             
-            timer.text = time.ToString(format);
+            timer.text = timerString + time.ToString(format);
         }
         
         TimerDone(timer);

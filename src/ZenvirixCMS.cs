@@ -179,9 +179,9 @@ public class ZenvirixCMS : MonoBehaviour {
 	// ovo ide sa android dela
 	public void BannerShowned(string msg)
 	{
-		// Height arrives as text and is parsed with the current culture. The native side must
-		// format it to match, for example "50" or "50.5", or the parse throws.
-		GlobalVariables.realBannerHeight = float.Parse (msg);
+		// Height arrives as text with a dot for decimals, for example "50" or "50.5", whatever the
+		// device's culture; other text throws.
+		GlobalVariables.realBannerHeight = float.Parse (msg, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	void VideoRewardStatus(string fullMessage)

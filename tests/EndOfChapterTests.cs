@@ -70,6 +70,24 @@ public class EndOfChapterTests : GameTest
     }
 
     [Fact]
+    public void ReplayingAnEarlierChapterNeitherUnlocksNorWaitsForAnother()
+    {
+        PlayerPrefs.SetInt("LastUnlockedChapter", 2);
+        Play();
+        TimerTickChapters.Instance.totalTimesInSeconds[3] = 600;
+        PlayToTheEnd();
+        RunToMainScene();
+        TimerTickChapters.Instance.totalTimesInSeconds[3] = 0;
+        GlobalVariables.currentChapterSelected = 1;
+        Application.LoadLevel("Gameplay");
+        Settle();
+        PlayToTheEnd();
+        Assert.Equal((1, 2, false), (PlayerPrefs.GetInt("LastCompletedChapter"), PlayerPrefs.GetInt("LastUnlockedChapter"), MainScene.animateChapterUnlock));
+        Assert.False(PlayerPrefs.HasKey("ChapterToUnlock"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void OnlyAKnownChapterNotYetDownloadedIsFetchedAndAFailedFetchIsNotRecorded()
     {
         LoopbackProxy proxy = LoopbackProxy.Fresh();

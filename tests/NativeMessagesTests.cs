@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -30,7 +31,10 @@ public class NativeMessagesTests : GameTest
     {
         StartIn("MainScene");
         Native("BannerStatus", "Ready");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Native("BannerShowned", "50.5");
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(("ShowBanner(1)", 50.5f), (CallsOut, GlobalVariables.realBannerHeight));
 
         ZenvirixCMS.Instance.IsVideoRewardAvailable(ZenvirixCMS.WATCH_VIDEO_CHAPTER_UNLOCK_ID);

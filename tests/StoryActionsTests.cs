@@ -42,7 +42,7 @@ public class StoryActionsTests : GameTest
     [Fact]
     public void SmsConversationTypesOnWithoutTapsUntilALineWithoutSmsClosesThePhone()
     {
-        UseChapter(Item("Mom|Hi, honey.|Sms", "Mom|Dinner at seven.|Sms", "Me|OK!|SmsMe", "Anna|Guess who.|HiddenSms#HideName", "Anna|It's Anna.|Sms", "Me|Phew."));
+        UseChapter(Item("Mom|Hi, honey.|Sms", "Mom|Dinner at seven.|Sms", "Me|OK!|SmsMe", "Anna|Guess who.|HiddenSms#HideName", "Anna|It's Anna.|Sms", "Bank|Your code: 1234.|Sms", "Me|Phew."));
         StoryManager.mainActorCustomName = "Lily";
         Play();
         Tap();
@@ -60,6 +60,8 @@ public class StoryActionsTests : GameTest
         Assert.Equal(("It's Anna.", "Anna Bell"), (Said, Speaker));
         Assert.False(Actor("SMS").transform.Find(Thumb).GetComponent<Image>().enabled);
         Tap();
+        Assert.Equal(("Your code: 1234.", "Bank"), (Said, Speaker));
+        Tap();
         Assert.Equal(("Phew.", "Lily"), (Said, Speaker));
         Assert.False(Actor("SMS").gameObject.activeSelf);
         Assert.Empty(errors);
@@ -68,7 +70,7 @@ public class StoryActionsTests : GameTest
     [Fact]
     public void PhoneCallsRingTalkAndDialOnTheCallScreen()
     {
-        UseChapter(Item("Narator|Evening.", "Mom|Ring, ring...|PhoneCall", "Mom|Dinner at seven.|PhoneTalking", "Me|OK, Mom.|PhoneTalking", "Narator|Later.", "Me|Calling Anna...|PhoneCallMe"));
+        UseChapter(Item("Narator|Evening.", "Mom|Ring, ring...|PhoneCall", "Mom|Dinner at seven.|PhoneTalking", "Me|OK, Mom.|PhoneTalking", "Operator|Please hold.|PhoneTalking", "Narator|Later.", "Me|Calling Anna...|PhoneCallMe"));
         StoryManager.mainActorCustomName = "Lily";
         Play();
         Tap();
@@ -79,6 +81,8 @@ public class StoryActionsTests : GameTest
         Assert.False(Sound("phoneRinging"));
         Tap();
         Assert.Equal(("OK, Mom.", "Lily"), (Said, Speaker));
+        Tap();
+        Assert.Equal(("Please hold.", "Operator"), (Said, Speaker));
         Tap();
         Assert.False(Actor("Call").gameObject.activeSelf);
         Tap();

@@ -11,7 +11,7 @@ public class TimerTickTests : GameTest
     GameObject timer, doneText;
 
     // A timer slot as a scene holds it: Slot/Timer/Holder/Time, Slot/Timer/ProgressBar, Slot/Text.
-    void LoadTimerScene()
+    void LoadTimerScene(int seconds = 90)
     {
         Host.BuildScene = name =>
         {
@@ -23,7 +23,7 @@ public class TimerTickTests : GameTest
             doneText = Scenes.Child(root, "Slot/Text");
             doneText.SetActive(false);
             TimerTick tick = root.AddComponent<TimerTick>();
-            tick.totalTimesToWaitInSeconds = new[] { 90 };
+            tick.totalTimesToWaitInSeconds = new[] { seconds };
             tick.playerPrefsNamesForTime = new[] { "Timer0" };
             tick.timerTexts = new[] { time };
             tick.fillAmountPresent = true;
@@ -49,6 +49,19 @@ public class TimerTickTests : GameTest
         Assert.Equal(1f, progress.fillAmount);
         Assert.False(timer.activeSelf);
         Assert.True(doneText.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TimersOfADayOrMoreShowTheirHours()
+    {
+        LoadTimerScene(25 * 3600);
+        TimerTick.Instance.StartTicking(false);
+        Assert.Equal("25:00:00", time.text);
+        Text countdown = Scenes.Child(new GameObject("Countdown"), "Timer/Holder/Time").AddComponent<Text>();
+        TimerTick.Instance.StartTicking(24 * 3600 + 1, countdown);
+        Host.RunSeconds(1.5f);
+        Assert.Equal(("24:59:59", "24:00:00"), (time.text, countdown.text));
         Assert.Empty(errors);
     }
 
