@@ -104,7 +104,7 @@ public class StoryManager : MonoBehaviour
     private bool animateCharacterSMS;
     private int firstSMStype;
 
-    private StoryManager.Line temporaryLineForVariousPurposes;
+    private Line temporaryLineForVariousPurposes;
 
     private int phoneCallActive = 0;
     private bool firstLoad = true;
@@ -312,14 +312,14 @@ public class StoryManager : MonoBehaviour
         {
             // Cleared conditions are removed only from the global list. The per-chapter list
             // loaded above still holds them.
-            string[] tempCloaredConditions = PlayerPrefs.GetString("ClearedConditions").Split('#');
-            listOfClearedConditions = tempCloaredConditions.ToList();
+            string[] tempClearedConditions = PlayerPrefs.GetString("ClearedConditions").Split('#');
+            listOfClearedConditions = tempClearedConditions.ToList();
 
-            for (int i = 0; i < tempCloaredConditions.Length; i++)
+            for (int i = 0; i < tempClearedConditions.Length; i++)
             {
-                if (listOfConditionsGlobal.Contains(tempCloaredConditions[i]))
+                if (listOfConditionsGlobal.Contains(tempClearedConditions[i]))
                 {
-                    listOfConditionsGlobal.Remove(tempCloaredConditions[i]);
+                    listOfConditionsGlobal.Remove(tempClearedConditions[i]);
                 }
             }
         }
@@ -376,9 +376,9 @@ public class StoryManager : MonoBehaviour
     {
         if (PlayerPrefs.HasKey("ResponseArray"))
         {
-            string[] resposneArray = PlayerPrefs.GetString("ResponseArray").Split('#');
+            string[] responseArray = PlayerPrefs.GetString("ResponseArray").Split('#');
             string[] nestedArray = PlayerPrefs.GetString("NestedChoiceIndexArray").Split('#');
-            if (resposneArray.Length == 1)
+            if (responseArray.Length == 1)
             {
                 PlayerPrefs.DeleteKey("ResponseArray");
                 PlayerPrefs.DeleteKey("NestedChoiceIndexArray");
@@ -386,12 +386,12 @@ public class StoryManager : MonoBehaviour
             }
             else
             {
-                string newResponseArray = resposneArray[0];
+                string newResponseArray = responseArray[0];
                 string newNestedArray = nestedArray[0];
                 // The loop runs to Length - 1 so that the final entry is dropped.
-                for (int i = 1; i < resposneArray.Length - 1; i++)
+                for (int i = 1; i < responseArray.Length - 1; i++)
                 {
-                    newResponseArray += "#" + resposneArray[i];
+                    newResponseArray += "#" + responseArray[i];
                     newNestedArray += "#" + nestedArray[i];
                 }
                 PlayerPrefs.SetString("ResponseArray", newResponseArray);
@@ -525,11 +525,11 @@ public class StoryManager : MonoBehaviour
                 Debug.Log("RESPONSES LENGHT: " + responseArray.Length + ", node list lenght: " + currentStoryItemNodeList.Count);
                 // Every level except the last takes its child index from the next nested entry.
                 // The last level takes it from the saved line position in the innermost branch.
-                int noddeForAddIndex = i == responseArray.Length - 1 ? currentStoryItemIndex : int.Parse(nestedArray[i + 1]);
-                Debug.Log("NESTE DELEMENT : " + noddeForAddIndex);
-                Debug.Log("BUTANJE: " + currentStoryItemNodeList[currentStoryItemNodeList.Count - 1].SelectNodes("storyItem").Item(int.Parse(responseArray[i])).SelectNodes("storyItem").Item(noddeForAddIndex).SelectNodes("line").Item(0).InnerXml);
-                currentStoryItemNodeList.Add(currentStoryItemNodeList[currentStoryItemNodeList.Count - 1].SelectNodes("storyItem").Item(int.Parse(responseArray[i])).SelectNodes("storyItem").Item(noddeForAddIndex));
-                currentStoryItemIndexList.Add(noddeForAddIndex);
+                int nodeToAddIndex = i == responseArray.Length - 1 ? currentStoryItemIndex : int.Parse(nestedArray[i + 1]);
+                Debug.Log("NESTE DELEMENT : " + nodeToAddIndex);
+                Debug.Log("BUTANJE: " + currentStoryItemNodeList[currentStoryItemNodeList.Count - 1].SelectNodes("storyItem").Item(int.Parse(responseArray[i])).SelectNodes("storyItem").Item(nodeToAddIndex).SelectNodes("line").Item(0).InnerXml);
+                currentStoryItemNodeList.Add(currentStoryItemNodeList[currentStoryItemNodeList.Count - 1].SelectNodes("storyItem").Item(int.Parse(responseArray[i])).SelectNodes("storyItem").Item(nodeToAddIndex));
+                currentStoryItemIndexList.Add(nodeToAddIndex);
             }
             Debug.Log("MAJOR STORY ITEM INDEX: " + majorStoryIndex + ", responses lenght: " + responseArray.Length);
         }
@@ -837,7 +837,7 @@ public class StoryManager : MonoBehaviour
     /// wait in doAction until DoActionIfHaveAny is called. When the line must be tapped first
     /// (SMS), or an SMS typing animation must finish, typing is also deferred.
     /// </summary>
-    void ShowNextLine(StoryManager.Line line)
+    void ShowNextLine(Line line)
     {
         if (activeCharacterIsThinking)
         {
@@ -914,8 +914,7 @@ public class StoryManager : MonoBehaviour
         }
         else
         {
-            temporaryLineForVariousPurposes = temporaryLineForVariousPurposes;
-                // dodeli Delegat, ali omogući istovremeno postepeno kucanje slova nakon što se odigra animacija za akciju
+            // dodeli Delegat, ali omogući istovremeno postepeno kucanje slova nakon što se odigra animacija za akciju
             doAction = TypeTextAction;
         }
     }
@@ -939,7 +938,7 @@ public class StoryManager : MonoBehaviour
     /// when the speaker changes, and the very first call uses the given position. It also decides
     /// whether the character, bubble and emotion animate.
     /// </summary>
-    void SetupCharacter(StoryManager.Line line, Positions position = Positions.Left)
+    void SetupCharacter(Line line, Positions position = Positions.Left)
     {
 
 
@@ -1384,7 +1383,7 @@ public class StoryManager : MonoBehaviour
             {
                 temporaryActions.Clear();
             }
-            temporaryActions = action.Split('#').ToList<string>();
+            temporaryActions = action.Split('#').ToList();
             if (!temporaryActions.Contains("Sms") && smsActive && activeCharacter != null)
             {
                 if (!responseSelected)
@@ -2016,7 +2015,7 @@ public class StoryManager : MonoBehaviour
     /// the loop and shows the whole text. At the end the line index moves on and the tutorial hint
     /// is scheduled for 5 s later.
     /// </summary>
-    IEnumerator TypeText(StoryManager.Line line)
+    IEnumerator TypeText(Line line)
     {
         // "****" in script text is the placeholder for the player's chosen name.
         line.text = line.text.Replace("****", mainActorCustomName);
@@ -2166,26 +2165,26 @@ public class StoryManager : MonoBehaviour
                             {
                                 if (i > activeChoiceHolder.childCount - 2)
                                 {
-                                    GameObject temporaryGameObject2;
+                                    GameObject newAnswer;
                                     if (GlobalVariables.thumbsForClothesAndHair && currentChoicesItem.answers[i].action.Contains("DressUp"))
                                     {
-                                        temporaryGameObject2 = Instantiate(choiceAnswerWithThumbPrefab, activeChoiceHolder) as GameObject;
-                                        SetDressUpThumbnails(temporaryGameObject2.transform.Find("ThumbMask").GetChild(0).GetComponent<Image>(), currentChoicesItem.answers[i].action);
+                                        newAnswer = Instantiate(choiceAnswerWithThumbPrefab, activeChoiceHolder) as GameObject;
+                                        SetDressUpThumbnails(newAnswer.transform.Find("ThumbMask").GetChild(0).GetComponent<Image>(), currentChoicesItem.answers[i].action);
                                     }
                                     else
                                     {
-                                        temporaryGameObject2 = Instantiate(choiceAnswerPrefab, activeChoiceHolder) as GameObject;
+                                        newAnswer = Instantiate(choiceAnswerPrefab, activeChoiceHolder) as GameObject;
                                     }
-                                    temporaryGameObject2.transform.localScale = Vector3.one;
-                                    temporaryGameObject2.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                                    temporaryGameObject2.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = currentChoicesItem.answers[i].text;
-                                    temporaryGameObject2.GetComponent<ChoiceButton>().responseID = currentChoicesItem.answers[i].idResponse;
-                                    temporaryGameObject2.GetComponent<ChoiceButton>().SetPrice(currentChoicesItem.answers[i].price);
+                                    newAnswer.transform.localScale = Vector3.one;
+                                    newAnswer.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                                    newAnswer.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = currentChoicesItem.answers[i].text;
+                                    newAnswer.GetComponent<ChoiceButton>().responseID = currentChoicesItem.answers[i].idResponse;
+                                    newAnswer.GetComponent<ChoiceButton>().SetPrice(currentChoicesItem.answers[i].price);
                                     responseSelected = false;
                                     // Each new button is moved to the top, so the answers end up
                                     // in reverse script order within the holder. The question
                                     // bubble is added afterwards, at the bottom.
-                                    temporaryGameObject2.transform.SetAsFirstSibling();
+                                    newAnswer.transform.SetAsFirstSibling();
                                 }
                                 else
                                 {
@@ -2206,18 +2205,18 @@ public class StoryManager : MonoBehaviour
                             }
                             if (textForActiveCharacter.text.Length > 0)
                             {
-                                GameObject newChoice;
+                                GameObject newQuestion;
                                 if(GlobalVariables.thumbsForClothesAndHair && currentChoicesItem.answers[0].action.Contains("DressUp"))
                                 {
-                                    newChoice = Instantiate(choiceQuestionForThumbsPrefab, activeChoiceHolder) as GameObject;
+                                    newQuestion = Instantiate(choiceQuestionForThumbsPrefab, activeChoiceHolder) as GameObject;
                                 }
                                 else
                                 {
-                                    newChoice = Instantiate(choiceQuestionPrefab, activeChoiceHolder) as GameObject;
+                                    newQuestion = Instantiate(choiceQuestionPrefab, activeChoiceHolder) as GameObject;
                                 }
-                                newChoice.transform.localScale = Vector3.one;
-                                newChoice.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                                newChoice.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = currentChoicesItem.question.text.Replace("****", mainActorCustomName);
+                                newQuestion.transform.localScale = Vector3.one;
+                                newQuestion.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                                newQuestion.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = currentChoicesItem.question.text.Replace("****", mainActorCustomName);
                             }
                             activeChoiceHolder.parent.parent.Find("ChoicesTransparentBG").GetComponent<Animator>().Play("BGShow", 0, 0);
 
@@ -2627,11 +2626,11 @@ public class StoryManager : MonoBehaviour
 
     void RefreshTexts()
     {
-        Transform b = transform.parent.Find("PopUps/ReturnToHomePopup/AnimationHolder/Body");
-        b.Find("HeaderHolder/Header/Title").GetComponent<TextMeshProUGUI>().text = LanguageManager.exitChapter;
-        b.Find("TextHolder/TextBody").GetComponent<TextMeshProUGUI>().text = LanguageManager.areYouSureReturnToChapterSelection;
-        b.Find("ButtonYES/TextYES").GetComponent<TextMeshProUGUI>().text = LanguageManager.yes;
-        b.Find("ButtonNO/TextNO").GetComponent<TextMeshProUGUI>().text = LanguageManager.no;
+        Transform popupBody = transform.parent.Find("PopUps/ReturnToHomePopup/AnimationHolder/Body");
+        popupBody.Find("HeaderHolder/Header/Title").GetComponent<TextMeshProUGUI>().text = LanguageManager.exitChapter;
+        popupBody.Find("TextHolder/TextBody").GetComponent<TextMeshProUGUI>().text = LanguageManager.areYouSureReturnToChapterSelection;
+        popupBody.Find("ButtonYES/TextYES").GetComponent<TextMeshProUGUI>().text = LanguageManager.yes;
+        popupBody.Find("ButtonNO/TextNO").GetComponent<TextMeshProUGUI>().text = LanguageManager.no;
         transform.Find("TutorialHolder/AnimationHolder/TapToContinueText").GetComponent<Text>().text = LanguageManager.tapToContinue;
     }
 
