@@ -164,7 +164,7 @@ public class FacebookNativeAd : MonoBehaviour
     {
         showAnyAd = false;
         CancelInvoke("LoadAd");
-        StopCoroutine("LoadadWithDelayCoroutine");
+        StopCoroutine("LoadAdWithDelayCoroutine");
     }
 
     public void ShowNativeAd()
@@ -210,11 +210,11 @@ public class FacebookNativeAd : MonoBehaviour
     {
         if (!GlobalVariables.removeAdsBought)
         {
-            StartCoroutine("LoadadWithDelayCoroutine", delay);
+            StartCoroutine("LoadAdWithDelayCoroutine", delay);
         }
     }
 
-    private IEnumerator LoadadWithDelayCoroutine(float delay)
+    private IEnumerator LoadAdWithDelayCoroutine(float delay)
     {
         yield return new WaitForSeconds(delay);
         LoadAd();

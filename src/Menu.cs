@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Menu : UnityEngine.MonoBehaviour
 {
-    private Animator _animtor;
+    private Animator _animator;
     
 
     /// <summary>
@@ -10,15 +10,15 @@ public class Menu : UnityEngine.MonoBehaviour
     /// </summary>
     public bool IsOpen
     {
-        get { return _animtor.GetBool("IsOpen"); }
+        get { return _animator.GetBool("IsOpen"); }
         
-        set { _animtor.SetBool("IsOpen", value); }
+        set { _animator.SetBool("IsOpen", value); }
     }
 
 	
     public void Awake()
     {
-		_animtor = GetComponent<Animator>();
+		_animator = GetComponent<Animator>();
 		
 		RectTransform _rectTransform = GetComponent<RectTransform>();
 		
@@ -37,10 +37,10 @@ public class Menu : UnityEngine.MonoBehaviour
     public void DisableObject(string gameObjectName)
     {
         // GameObject.Find only returns active objects.
-        GameObject _temp = GameObject.Find(gameObjectName);
-        if (_temp != null && _temp.activeSelf)
+        GameObject objectToDisable = GameObject.Find(gameObjectName);
+        if (objectToDisable != null && objectToDisable.activeSelf)
         {
-            _temp.SetActive(false);
+            objectToDisable.SetActive(false);
         }
 
     }

@@ -310,17 +310,17 @@ public class ZenvirixCMS : MonoBehaviour {
 		string message = pieces [0];
 		string interstitialID=pieces[1];
 
-		int interectualID =  int.Parse(interstitialID);
+		int parsedInterstitialID =  int.Parse(interstitialID);
 		// Chapter interstitials use ids above INTERSTITIAL_HOME_ID (chapter n arrives as 8 + n, so
 		// chapter 3 sends 11). All of them collapse to -1 and share one handler. Ids 1 to 7 match
 		// neither case and are ignored here.
-		if (interectualID > INTERSTITIAL_HOME_ID) {
-			interectualID = -1;		
+		if (parsedInterstitialID > INTERSTITIAL_HOME_ID) {
+			parsedInterstitialID = -1;		
 		}
 
-		Debug.Log ("real id: " + interectualID);
+		Debug.Log ("real id: " + parsedInterstitialID);
 
-		switch (interectualID)
+		switch (parsedInterstitialID)
 		{
 		case INTERSTITIAL_HOME_ID:
 			switch(message)
