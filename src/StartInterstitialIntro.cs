@@ -82,7 +82,7 @@ public class StartInterstitialIntro : MonoBehaviour
 			// Tells OnApplicationPause that the ad was shown here, so adLoaded stays as it is.
 			interstitialCalled = true;
 			blackBg.enabled = true;
-			ZenvirixCMS.Instance.ShowStartInterstitial(2);
+			ZenvirixCMS.Instance.ShowStartInterstitial(ZenvirixCMS.START_INTERSTITIAL_ID);
 		}
 		else
 		{
@@ -107,7 +107,7 @@ public class StartInterstitialIntro : MonoBehaviour
 			// On resume before the ad was shown here, clearing adLoaded sends
 			// HandleStartInterstitial to the splash path.
 			if(ZenvirixCMS.Instance.adLoaded && interstitialCalled == false)
-				ZenvirixCMS.Instance.adLoaded = false; // In case that second ad is served on startInteequstitial then at least be sure not to display it again after timeout in case it is loaded.
+				ZenvirixCMS.Instance.adLoaded = false; // In case that second ad is served on startInterstitial then at least be sure not to display it again after timeout in case it is loaded.
 		}
 	}
 }

@@ -227,7 +227,7 @@ public class TimerTick : MonoBehaviour {
 
                 if (fillAmountPresent)
                 {
-                    fillAmounts[index] = 1.0f - ((float)remainingTimesInSeconds[index] / (float)totalTimesToWaitInSeconds[index]);
+                    fillAmounts[index] = 1.0f - ((float)remainingTimesInSeconds[index] / totalTimesToWaitInSeconds[index]);
 
                     if (Application.loadedLevel == timerScene)
                     {
