@@ -21,6 +21,8 @@ public class IntroTests : GameTest
     [Fact]
     public void WithoutAnAdTheBarFillsWithTimeAndTheSplashLoadsAtTheTimeout()
     {
+        // The splash's fetch gets no answer, so the splash is still up when the test looks, at any machine speed.
+        LoopbackProxy.Instance.Hang = true;
         StartIntro();
         Host.RunSeconds(4.2f);
         Assert.InRange(bar.fillAmount, 0.49f, 0.51f);

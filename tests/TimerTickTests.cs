@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,7 +35,16 @@ public class TimerTickTests : GameTest
         Host.Frame();
     }
 
-    static void SavedSecondsAgo(int seconds) => PlayerPrefs.SetString("LastDateTR", DateTime.Now.AddSeconds(-seconds).ToString());
+    // The game counts whole seconds of the wall clock: the save is made early in a second, so the resume
+    // that follows reads the same second even on a busy machine.
+    static void SavedSecondsAgo(int seconds)
+    {
+        if (DateTime.Now.Millisecond > 500)
+        {
+            Thread.Sleep(1000 - DateTime.Now.Millisecond);
+        }
+        PlayerPrefs.SetString("LastDateTR", DateTime.Now.AddSeconds(-seconds).ToString());
+    }
 
     [Fact]
     public void TheTimerCountsDownAndFillsItsBarThenShowsItsText()
